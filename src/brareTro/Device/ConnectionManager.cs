@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using brareTro.Device.Commands;
+using brareTro.Infrastructure;
+using AmpMonitor.Device.Responses;
+
+namespace brareTro.Device
+{
+    /// <summary>
+    /// TCP link to the device. Incoming bytes are buffered until newline, then each line is decoded
+    /// and dispatched by type.
+    /// </summary>
+    public class ConnectionManager : IConnectionManager
+    {
+        private CClientSocket mFs;
+
+        private ConcurrentQueue<byte> mDataStack = new ConcurrentQueue<byte>();
+
+        private readonly object mSocketLock = new object();
+
+        private readonly AutoResetEvent mWait = new AutoResetEvent(false);
+
+        #region Contructor
+
+        public ConnectionManager()
+        {
+            Initialize();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Buffered bytes are reset, and any old socket is unhooked before being dropped, so it
+        /// cannot feed this instance.
+        /// </summary>
+        public void ConnectToDevice(string host, int port)
+        {
+            mDataStack = new ConcurrentQueue<byte>();
+
+            if (mFs != null)
+            {
+                UnWireEvents();
+                mFs.Disconnect();
+                mFs = null;
+            }
+
+            mFs = new CClientSocket(host, port);
+            WireEvents();
+            mFs.Connect();
+        }
+
+        public bool IsConnected
+        {
+            // Throws if no connect has happened yet, because mFs is still null.
+            get { return mFs.Connected; }
+        }
+
+        public void DisconnectFromDevice()
+        {
+            // The disconnect command is sent before the socket closes so the device receives it.
+            SendCommand(new DisconnectCommand());
+            mFs.Disconnect();
+            UnWireEvents();
+        }
+
+        public void SendCommand(IDeviceCommand commandToSend)
+        {
+            if (commandToSend == null) { return; }
+
+            // Retries every 5 ms until sent. It gives up silently once the link drops, and blocks
+            // the caller while it waits.
+            while (IsConnected && !mFs.SendBytes(commandToSend.CommandData.ToArray()))
+            {
+                Thread.Sleep(5);
+            }
+        }
+
+        #region Helper Methods
+
+        private static void Initialize()
+        {
+            SetDefaultWait();
+            
+        }
+
+        private void WireEvents()
+        {
+            mFs.OnConnect += OnConnected;
+            mFs.OnDisconnect += OnDisconnected;
+            mFs.OnError += OnError;
+            mFs.OnRead += OnRead;
+            mFs.OnWrite += OnWrite;
+        }
+
+        private void UnWireEvents()
+        {
+            mFs.OnConnect -= OnConnected;
+            mFs.OnDisconnect -= OnDisconnected;
+            mFs.OnError -= OnError;
+            mFs.OnRead -= OnRead;
+            mFs.OnWrite -= OnWrite;
+        }
+
+        private static void OnConnected(Socket soc) { }
+
+        private static void OnDisconnected(Socket soc) { }
+
+        private static void OnError(string errorMessage, Socket soc, int errorCode) { }
+
+        private void OnRead(Socket soc)
+        {
+            SocketRead(Encoding.UTF8.GetBytes(mFs.ReceivedText));
+        }
+
+        private static void OnWrite(Socket soc) { }
+
+        private static void SetDefaultWait()
+        {
+            App.SetDefaultWaitTime();
+        }
+
+        /// <summary>
+        /// Only whole lines are parsed; a trailing partial line stays queued for the next read.
+        /// Zero bytes are stripped before decoding.
+        /// </summary>
+        private void SocketRead(IEnumerable<byte> socketData)
+        {
+            foreach (var b in socketData)
+            {
+                mDataStack.Enqueue(b);
+            }
+
+            var stackToParse = new List<byte>();
+            while (mDataStack.Any(b => b == '\n'))
+            {
+                byte newByte;
+                if (mDataStack.TryDequeue(out newByte))
+                {
+                    stackToParse.Add(newByte);
+                    if (newByte == '\n')
+                    {
+                        ParseDecodedData(DecodeData(stackToParse.Where(x => x != 0)));
+                        stackToParse.Clear();
+                    }
+                }
+            }
+        }
+
+        private static string DecodeData(IEnumerable<byte> dataToDecode)
+        {
+            var decoded = Encoding.UTF8.GetString(dataToDecode.ToArray(), 0, dataToDecode.Count());
+            return decoded;
+        }
+
+        /// <summary>
+        /// Each newline-terminated piece becomes one response. A line that starts with '\n' (index
+        /// 0) ends the loop.
+        /// </summary>
+        private static void ParseDecodedData(string decodedData)
+        {
+            var index = decodedData.IndexOf('\n');
+            while (0 < index)
+            {
+                var message = decodedData.Substring(0, index);
+                decodedData = decodedData.Remove(0, (index + 1));
+
+                ProcessCommand(new ResponseData(message));
+
+                if (decodedData != string.Empty)
+                {
+                    index = decodedData.IndexOf('\n');
+                }
+                else
+                {
+                    index = -1;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A response can match both the command-type switch and the signal-type switch, and is
+        /// dispatched for each match. Constructing a response object is what handles it.
+        /// </summary>
+        private static void ProcessCommand(ResponseData dataToProcess)
+        {
+            switch (dataToProcess.CommandType)
+            {
+                case "1":
+                    {
+                        new AmpMonitor.Device.Responses.HmiResponse(dataToProcess);
+                        break;
+                    }
+                case "4":
+                    {
+                        new DspResponse(dataToProcess);
+                        break;
+                    }
+                case "9":
+                    {
+                        new AuxillaryResponse(dataToProcess);
+                        break;
+                    }
+            }
+            
+            switch (dataToProcess.SignalType)
+            {
+                case "8 1":
+                    {
+                        // A line with a space at this position is skipped; short RawData would
+                        // throw here.
+                        if (dataToProcess.RawData[5] != ' ')
+                        {
+                            new SignalResponse(dataToProcess);
+                        }
+
+                        break;
+                    }
+                case "8 2":
+                    {
+                        if (dataToProcess.RawData[3] != ' ')
+                        {
+                            new DeviceStatusResponse(dataToProcess);
+                        }
+
+                        break;
+                    }
+                case "8 3":
+                    {
+                        new AttenuationResponse(dataToProcess);
+                        break;
+                    }
+                case "8 9":
+                    {
+                        new NullResponse(dataToProcess);
+                        break;
+                    }
+            }
+        }
+        
+        private void WriteStream(IEnumerable<byte> dataToWrite)
+        {
+            try
+            {
+                while (!mFs.SendBytes(dataToWrite.ToArray()) && (mFs != null && mFs.Connected))
+                {
+                    Thread.Sleep(5);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,7 +1,5 @@
 using brareTro.Device.Commands;
-using brareTro.Device.DspUpdates;
 using brareTro.Infrastructure;
-using brareTro.Infrastructure.Logging;
 using brareTro.Model;
 using System.Globalization;
 

@@ -1,5 +1,4 @@
 using brareTro.Infrastructure;
-using brareTro.Infrastructure.Logging;
 using brareTro.Model;
 using System;
 

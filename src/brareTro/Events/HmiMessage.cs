@@ -1,7 +1,6 @@
 using brareTro.Device;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
-using brareTro.Device.IO;
 
 namespace brareTro.Events
 {

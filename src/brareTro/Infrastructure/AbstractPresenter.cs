@@ -26,13 +26,13 @@ namespace brareTro.Infrastructure
             set;
         }
 
-        protected TModel Model
+        public TModel Model
         {
             get
             {
                 return model;
             }
-            set
+            protected set
             {
                 model = value;
                 // Assigning a new model rebinds the whole view.

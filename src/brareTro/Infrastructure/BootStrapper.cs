@@ -1,3 +1,4 @@
+using System;
 using brareTro.Device;
 
 namespace brareTro.Infrastructure
@@ -6,12 +7,19 @@ namespace brareTro.Infrastructure
     {
         /// <summary>
         /// Must run before IoC.Resolve&lt;IConnectionManager&gt;, which Presenter.TryConnect calls
-        /// when connecting.
+        /// when connecting. Started with --mock, the program runs without a device.
         /// </summary>
         public static void Initialize()
         {
             var resolver = new SimpleDependencyResolver();
-            resolver.Register<IConnectionManager>(new ConnectionManager());
+            if (Array.IndexOf(Environment.GetCommandLineArgs(), "--mock") > 0)
+            {
+                resolver.Register<IConnectionManager>(new MockConnectionManager());
+            }
+            else
+            {
+                resolver.Register<IConnectionManager>(new ConnectionManager());
+            }
 
             IoC.Initialize(resolver);
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
-using brareTro.Device.Responses;
+using AmpMonitor.Device.Responses;
 
 namespace brareTro.Infrastructure
 {

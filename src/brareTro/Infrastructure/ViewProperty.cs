@@ -1,40 +1,101 @@
+using System;
 using System.ComponentModel;
-using brareTro.Device.IO;
+using System.Windows.Threading;
 
 namespace brareTro.Infrastructure
 {
-    /// <summary>
-    /// Read-only Value with a separate write-only UpdateValue, so each update raises a change on
-    /// "Value" for bindings.
-    /// </summary>
-    public class ViewProperty<T> : INotifyPropertyChanged
-    {
-        private T mValue;
+	/// <summary>
+	/// Wraps one bindable value and raises PropertyChanged for "Value" when it changes, optionally
+	/// running an action afterwards.
+	/// </summary>
+	public class ViewProperty<T> : INotifyPropertyChanged
+	{
+		private readonly Action mAction;
+		private T mValue;
 
-        #region Events
+		public ViewProperty()
+		{
 
-        public event PropertyChangedEventHandler PropertyChanged;
+		}
 
-        #endregion
+		public ViewProperty(T value)
+		{
+			mValue = value;
+		}
 
-        #region Properties
 
-        public T Value { get { return mValue; } }
+		public ViewProperty(Action action)
+		{
+			mAction = action;
+		}
 
-        /// <summary>
-        /// Raises the change even when the new value equals the old one.
-        /// </summary>
-        public T UpdateValue { set { mValue = value; RaisePropertyChanged("Value"); } }
+		public ViewProperty(T value, Action action)
+		{
+			mValue = value;
+			mAction = action;
+		}
 
-        #endregion
+		public T Value
+		{
+			get => mValue;
+			set
+			{
+				// Null and equal values are ignored, so no change event fires and the action does
+				// not run.
+				if (value == null) return;
+				if (value.Equals(mValue)) return;
 
-        private void RaisePropertyChanged(string property)
-        {
-            var handler = PropertyChanged;
-            if (null != handler)
-            {
-                handler(this, new PropertyChangedEventArgs(property));
-            }
-        }
-    }
+				mValue = value;
+				PropertyChanged(this, new PropertyChangedEventArgs("Value"));
+				if (mAction != null)
+					ExecuteAction();
+			}
+		}
+
+		//update without triggering action.
+		public T UpdateValue
+		{
+			get => mValue;
+			set
+			{
+				if (value == null) return;
+				if (value.Equals(mValue)) return;
+
+				mValue = value;
+				PropertyChanged(this, new PropertyChangedEventArgs("Value"));
+				PropertyChanged(this, new PropertyChangedEventArgs("UpdateValue"));
+			}
+		}
+
+		public event PropertyChangedEventHandler PropertyChanged = delegate { };
+
+
+
+		#region Misc
+
+		/// <summary>
+		/// The dispatcher is read from the calling thread, so the action always runs inline on that
+		/// thread.
+		/// </summary>
+		private void ExecuteAction()
+		{
+			var dispatcher = Dispatcher.CurrentDispatcher;
+			if (dispatcher != Dispatcher.CurrentDispatcher)
+			{
+				dispatcher.Invoke(new Action(() => mAction()), new object[0]);
+				return;
+			}
+			mAction();
+		}
+
+
+		/// <summary>
+		/// Throws on a null ViewProperty because the field is read directly.
+		/// </summary>
+		public static implicit operator T(ViewProperty<T> val) => val.mValue;
+		#endregion
+	}
+
+
+
 }

@@ -2,12 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using brareTro.Device;
 using brareTro.Infrastructure;
-using brareTro.UserControls;
-using DataGridColumn = brareTro.Design.DynamicUI.DataGrid.DataGridColumn;
-using DataGridRow = brareTro.Design.DynamicUI.DataGrid.DataGridRow;
+using brareTro.Design.UserControls;
 using UserControl = System.Windows.Controls.UserControl;
-using brareTro.DataVisualization.Elements;
-using brareTro.Learning;
 
 
 namespace brareTro.Design.DynamicUI

@@ -1,7 +1,7 @@
 using System;
 using brareTro.Infrastructure;
 using brareTro.Model;
-using brareTro.UserControls;
+using brareTro.Design.UserControls;
 
 namespace brareTro.Design.DynamicUI
 {

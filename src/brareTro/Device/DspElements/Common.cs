@@ -6,7 +6,7 @@ namespace brareTro.Device.DspElements
     /// <summary>
     /// Shared constants and address and string helpers for DSP element classes.
     /// </summary>
-    public abstract class Common
+    public abstract partial class Common
     {
         public const int SampleRate = 48000;
         public const int BlockSize = 16;

@@ -5,16 +5,6 @@ using System;
 
 namespace brareTro.Device.DspElements
 {
-    public enum DuckerParameter
-    {
-        Attack,
-        Bypass,
-        Depth,
-        HoldTime,
-        Release,
-        Threshold
-    };
-
     /// <summary>
     /// One ducker element: holds user settings, converts them to DSP values and sends or dumps
     /// them.

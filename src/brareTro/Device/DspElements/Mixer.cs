@@ -1,13 +1,10 @@
 using System;
 using System.Windows;
-using brareTro.Protocol.VSP;
 using System.Runtime.CompilerServices;
 
 
 using brareTro.Development;
-using brareTro.Platform;
 using brareTro.Infrastructure;
-using brareTro.Domain;
 
 namespace brareTro.Device.DspElements
 {

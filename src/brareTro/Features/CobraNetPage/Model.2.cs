@@ -1,4 +1,4 @@
-using brareTro.Design.ViewModels;
+using brareTro.Features.SystemPage;
 
 namespace brareTro.Features.CobranetPage
 {
@@ -22,7 +22,7 @@ namespace brareTro.Features.CobranetPage
 
         #region Properties
 
-        public CobranetDataView Data { get; private set; }
+        public CobraNetDataView Data { get; private set; }
 
         #endregion
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
 using brareTro.Events;

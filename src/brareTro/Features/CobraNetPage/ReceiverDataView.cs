@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
 using brareTro.Events;

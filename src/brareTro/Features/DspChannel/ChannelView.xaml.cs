@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using brareTro.Design;
-using brareTro.DataVisualization.Elements;
 using brareTro.Device;
 using brareTro.Features.DspChannel.Controls;
 using brareTro.Infrastructure;

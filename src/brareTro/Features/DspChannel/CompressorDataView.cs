@@ -1,8 +1,6 @@
 using brareTro.Device;
 using brareTro.Device.DspElements;
-using brareTro.Device.DspUpdates;
 using brareTro.Infrastructure;
-using brareTro.Infrastructure.Logging;
 using brareTro.Device.Commands;
 using brareTro.Model;
 using System;

@@ -37,5 +37,13 @@ namespace brareTro.Features.DspChannel
             SetValue(dataContext.Enabled == 0 ? 0.8d : 1);
             Enabled.Background = dataContext.Enabled == 0 ? Brushes.Gray : Brushes.LightGreen;
         }
+
+        /// <summary>
+        /// Shows whether the band is in use through the view's opacity.
+        /// </summary>
+        private void SetValue(double opacity)
+        {
+            Opacity = opacity;
+        }
     }
 }

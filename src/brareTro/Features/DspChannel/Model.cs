@@ -2,15 +2,12 @@ using System;
 using System.Windows;
 using AmpMonitor.Device.Responses;
 using brareTro.Device;
-using brareTro.Design.ViewModels;
-using brareTro.Device.IO;
-using brareTro.Device.Responses;
-using brareTro.Device.Tracking;
 using brareTro.Events;
 using brareTro.Infrastructure;
-using brareTro.ValueConverters;
+using brareTro.Design.Converters;
 using brareTro.Device.Commands;
 using System.Diagnostics.CodeAnalysis;
+using System.Reactive.Linq;
 using brareTro.Model;
 
 namespace brareTro.Features.DspChannel

@@ -26,6 +26,10 @@ namespace brareTro.Features.DspChannel
         }
 
         public virtual int Band { get; private set; }
+        /// <summary>
+        /// Toggled between 0 and 1 by a double-click on the band's view.
+        /// </summary>
+        public virtual int Enabled { get; set; }
         public virtual ViewProperty<double> Bandwidth { get; private set; }
         public virtual ViewProperty<double> Gain { get; private set; }
         public virtual ViewProperty<double> Frequency { get; private set; }

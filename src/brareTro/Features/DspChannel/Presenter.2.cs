@@ -2,13 +2,12 @@ using System.Windows.Controls;
 using brareTro.Infrastructure;
 using brareTro.Design.DynamicUI;
 using brareTro.Device;
-using brareTro.Device.Tracking;
 using AmpMonitor.Device.Responses;
 using brareTro.Device.Commands;
 
 namespace brareTro.Features.DspChannel
 {
-    public class Presenter : AbstractPresenter<Model, View>
+    public partial class Presenter : AbstractPresenter<Model, View>
     {
     }
 }

@@ -9,7 +9,7 @@ namespace brareTro.Features.DspChannel
     /// Polls one channel's ducker meters and compressor region every 500 ms while the page is
     /// alive.
     /// </summary>
-    public class Presenter : AbstractPresenter<Model, View>
+    public partial class Presenter : AbstractPresenter<Model, View>
     {
         DspProcessor mDSPProcessor;
 

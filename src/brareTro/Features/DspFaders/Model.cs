@@ -4,14 +4,12 @@ using brareTro.Design.DynamicUI;
 using brareTro.Device;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
-using brareTro.Device.IO;
-using brareTro.Device.Responses;
-using brareTro.Device.Tracking;
+using AmpMonitor.Device.Responses;
 using brareTro.Events;
 using brareTro.Infrastructure;
 using brareTro.Model;
-using brareTro.UserControls;
-using brareTro.ValueConverters;
+using brareTro.Design.UserControls;
+using brareTro.Design.Converters;
 
 namespace brareTro.Features.DspFaders
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using brareTro.Controls;
-using brareTro.DataVisualization.Elements;
+using brareTro.Design.UserControls;
 using brareTro.Infrastructure;
 
 namespace brareTro.Features.DspMeter
@@ -21,7 +21,7 @@ namespace brareTro.Features.DspMeter
             var theCount = 0;
             while (24 > theCount)
             {
-                MainGrid.Children.Add(new AudioMeter());
+                MainGrid.Children.Add(new MeterControl());
                 theCount++;
             }
         }

@@ -1,18 +1,15 @@
 using brareTro.Design.DynamicUI;
 using System.Windows.Controls;
-using brareTro.Device.IO;
 using brareTro.Device;
 using brareTro.Infrastructure;
 using System.Windows;
-using brareTro.Device.Responses;
+using AmpMonitor.Device.Responses;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
 using brareTro.Design;
 using brareTro.Events;
-using brareTro.Device.Tracking;
-using brareTro.Design.ViewModels;
 using brareTro.Model;
-using brareTro.ValueConverters;
+using brareTro.Design.Converters;
 
 namespace brareTro.Features.DspPage
 {

@@ -2,11 +2,12 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
+using System.Reactive.Linq;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
 using AmpMonitor.Device.Responses;
-using brareTro.Device.Tracking;
 using brareTro.Events;
+using brareTro.Features.DspChannel;
 using brareTro.Infrastructure;
 using brareTro.Model;
 

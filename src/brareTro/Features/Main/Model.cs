@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using brareTro.Events;
 using brareTro.Infrastructure;
 using brareTro.Model;
@@ -14,7 +15,7 @@ namespace brareTro.Features.Main
         public Model(int moduleCount)
         {
             DeviceConnectionState = new ViewProperty<ConnectionStateEnum>();
-            // Starts out Disconnected, so the button text initialises to "Disconnect".
+            // Starts out Disconnected, so the button text initialises to "Connect".
             DeviceConnectionState.UpdateValue = ConnectionStateEnum.Disconnected;
             ConnectionStateText = new ViewProperty<string>();
             SystemDescription = new ViewProperty<string>();
@@ -67,20 +68,20 @@ namespace brareTro.Features.Main
 
         public void ChangeConnectionState()
         {
-            // Copies the pending UpdateValue into Value. Any state other than Disconnected counts
-            // as Connected.
-            DeviceConnectionState.Value = DeviceConnectionState.UpdateValue == ConnectionStateEnum.Disconnected ? ConnectionStateEnum.Disconnected : ConnectionStateEnum.Connected;
+            // Flips the state after a successful connect or disconnect.
+            DeviceConnectionState.Value = DeviceConnectionState.UpdateValue == ConnectionStateEnum.Disconnected ? ConnectionStateEnum.Connected : ConnectionStateEnum.Disconnected;
             SetConnectionText();
         }
 
         /// <summary>
-        /// The text follows UpdateValue, not Value, so it reflects the pending state.
+        /// The text names the button's next action: "Connect" while disconnected, "Disconnect"
+        /// while connected.
         /// </summary>
         private void SetConnectionText()
         {
             if (DeviceConnectionState.UpdateValue == ConnectionStateEnum.Disconnected)
-                ConnectionStateText.UpdateValue = "Disconnect";
-            else ConnectionStateText.UpdateValue = "Connect";
+                ConnectionStateText.UpdateValue = "Connect";
+            else ConnectionStateText.UpdateValue = "Disconnect";
         }
 
         /// <summary>

@@ -1,11 +1,11 @@
 using brareTro.Device;
 using brareTro.Events;
 using brareTro.Infrastructure;
-using brareTro.Infrastructure.Logging;
 using brareTro.Device.Commands;
 using System;
 using brareTro.Model;
 using System.Threading;
+using System.Reactive.Linq;
 
 namespace brareTro.Features.Main
 {

@@ -77,10 +77,10 @@ namespace brareTro.Features.Main {
     }
 
     /// <summary>
-    /// Restores the defaults on any connection event other than Closed.
+    /// Restores the defaults on any connection event other than Disconnected.
     /// </summary>
     private void Handle(ConnectionMessage info) {
-      if(info.ConnectionEvent == ConnectionState.Closed) return;
+      if(info.ConnectionEvent == ConnectionEventType.Disconnected) return;
 
       SetDefaults();
     }

@@ -1,8 +1,8 @@
 using System;
+using System.Reactive.Linq;
 using brareTro.Device.DspElements;
 using brareTro.Events;
 using brareTro.Infrastructure;
-using brareTro.Infrastructure.ModelInterface;
 using brareTro.Model;
 using brareTro.Properties;
 

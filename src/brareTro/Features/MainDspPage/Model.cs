@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 using brareTro.Device;
 using brareTro.Device.DspElements;
 using brareTro.Events;

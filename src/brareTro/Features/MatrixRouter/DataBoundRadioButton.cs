@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using brareTro.Infrastructure;
-using brareTro.Platform;
 
 namespace brareTro.Features.MatrixRouter
 {

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using brareTro.Features.ChannelFader;
 using brareTro.Properties;
 
 namespace brareTro.Features.MatrixRouter

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 using brareTro.Infrastructure;
 using brareTro.Device.Commands;
 using brareTro.Events;

@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
+using System.Reactive.Linq;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
-using brareTro.Device.Tracking;
 using brareTro.Events;
 using brareTro.Infrastructure;
 

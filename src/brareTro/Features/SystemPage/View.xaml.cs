@@ -4,7 +4,6 @@ using brareTro.Design;
 using brareTro.Design.DynamicUI;
 using brareTro.Device.Commands;
 using brareTro.Device.DspElements;
-using brareTro.Device.IO;
 using brareTro.Infrastructure;
 
 namespace brareTro.Features.SystemPage

@@ -1,0 +1,9 @@
+namespace brareTro.Design.DynamicUI
+{
+    /// <summary>
+    /// One item of a CheckedListBox.
+    /// </summary>
+    public class CheckedListItemData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace brareTro.Features.DspMeter
+{
+    /// <summary>
+    /// Presenter that the meter view creates for itself.
+    /// </summary>
+    public class Presenter
+    {
+    }
+}

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The message bus, the command bus and the device singletons are static.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

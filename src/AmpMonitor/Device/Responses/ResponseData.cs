@@ -16,6 +16,14 @@ namespace AmpMonitor.Device.Responses
                 // " gives SignalType "A1" but CommandType "A".
                 SignalType = CommandData.Length >= 3 ? CommandData.Substring(0, 3) : CommandData;
 
+                // The encoded values sit between the first and the last '$'.
+                var first = commandStream.IndexOf('$');
+                var last = commandStream.LastIndexOf('$');
+                if (first < last)
+                {
+                    ArgumentData = commandStream.Substring(first + 1, last - first - 1);
+                }
+
 
             }
         }
@@ -27,6 +35,8 @@ namespace AmpMonitor.Device.Responses
         public string CommandData { get; private set; }
 
         public string RawData { get; private set; }
+
+        public string ArgumentData { get; private set; }
     }
 
     class NullResponse

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers.Binary;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -8,6 +9,14 @@ namespace brareTro.Device.DspElements
 {
     public partial class Common
     {
+        /// <summary>
+        /// Code page 1252, which the CRC reads, is only available once its provider is registered.
+        /// </summary>
+        static Common()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         /// <summary>
         /// Each int becomes 4 bytes in little-endian order and is written into an 8-byte buffer.
         /// Bytes 64 and above get +9; others get +0x30. The last 4 buffer bytes stay zero, so every
@@ -114,6 +123,22 @@ namespace brareTro.Device.DspElements
         public int[] ReadResponseValues(ResponseData inputData)
         {
             return GetDecodedValues(inputData);
+        }
+
+        /// <summary>
+        /// The ints CommandDataBuilder put between the first and the last '$'; none when the
+        /// line has no such part.
+        /// </summary>
+        public static int[] GetDecodedValues(ResponseData inputData)
+        {
+            var bytes = Encoder.DecodeBytes(inputData.ArgumentData);
+            var values = new int[bytes.Length / 4];
+            for (var i = 0; i < values.Length; i++)
+            {
+                values[i] = BinaryPrimitives.ReadInt32LittleEndian(bytes.AsSpan(i * 4));
+            }
+
+            return values;
         }
     }
 }

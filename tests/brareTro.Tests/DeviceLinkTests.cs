@@ -65,11 +65,15 @@ namespace brareTro.Tests
                 device.GetStream().Write(Encoding.ASCII.GetBytes("9000127.0.0.1\n"));
                 Assert.True(readDone.Wait(2000));
                 Assert.Equal("9000127.0.0.1\n", read);
+
+                // The device side sees the connection end, closed or reset (a receive was pending).
+                socket.Disconnect();
+                device.ReceiveTimeout = 2000;
+                var ended = Record.Exception(() => Assert.Equal(0, device.GetStream().Read(buffer, 0, 64)));
+                Assert.True(ended == null || (ended.InnerException as SocketException)?.SocketErrorCode == SocketError.ConnectionReset);
             }
 
-            socket.Disconnect();
             listener.Stop();
-            Assert.False(socket.Connected);
         }
 
         [Fact]
@@ -113,6 +117,19 @@ namespace brareTro.Tests
                 new[] { module3.DcFault1.Value, module3.DcFault2.Value, module3.ShortCircuit1.Value, module3.ShortCircuit2.Value,
                         module3.HighPass1.Value, module3.HighPass2.Value, module3.Clip1.Value, module3.Clip2.Value,
                         module3.Mute1.Value, module3.Mute2.Value, module3.BridgeMode.Value });
+        }
+
+        [Fact]
+        public void StatusLineStandbyGoesIntoTheNextMuteCommand()
+        {
+            var model = new MainModel(4);
+            var status = "8 2F" + Swap("8F8F6408002D") + "0{0}" + string.Concat(Enumerable.Repeat(Swap("28") + "0000", 4));
+
+            new DeviceStatusResponse(new ResponseData(string.Format(status, 0)));
+            Assert.Equal('0', DeviceState.GetInstance().GetMuteValue()[2]);
+
+            new DeviceStatusResponse(new ResponseData(string.Format(status, 1)));
+            Assert.Equal('1', DeviceState.GetInstance().GetMuteValue()[2]);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Reactive.Linq;
+using brareTro.Device;
 using brareTro.Events;
 using brareTro.Infrastructure;
 using brareTro.Model;
@@ -39,6 +40,8 @@ namespace brareTro.Features.Main
             LocalRemote.UpdateValue = GetTriState(info.LocalRemote);
             // Standby is inverted: a flag of 1 shows the lamp Off and any other value shows Red.
             Standby.UpdateValue = GetTriState(info.StandBy == 1 ? 0 : 1);
+            // The next mute command carries the standby the device reported, so it keeps it.
+            DeviceState.GetInstance().GlobalStandBy = info.StandBy != 1;
             Rs485Comm.UpdateValue = GetTriState(info.Rs485Comm);
         }
         /// <summary>

@@ -5,7 +5,7 @@ namespace brareTro.Features.TestTone
    public partial class View : Window
    {
       /// <summary>
-      /// Window for the test tone dialog. Its XAML holds only an empty grid.
+      /// Window for the test tone dialog: the tone's frequency and gain entries.
       /// </summary>
       public View()
       {

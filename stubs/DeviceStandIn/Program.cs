@@ -29,6 +29,10 @@ namespace DeviceStandIn
         private const int Receivers = 8;
         private const int SubChannels = 8;
 
+        // DspConfig.xml's eight compressors keep their regions at read-only offsets 40 to 47.
+        private const int FirstRegion = 40;
+        private const int Compressors = 8;
+
         #endregion
 
         #region Fields
@@ -102,8 +106,6 @@ namespace DeviceStandIn
                 {
                     AddVariable(mRxKeys, "rxSubMap " + r + " " + s, "0");
                 }
-
-                mVariables["rxStatus " + r] = "0";
             }
 
             for (var t = 0; t < Transmitters; t++)
@@ -143,8 +145,8 @@ namespace DeviceStandIn
         }
 
         /// <summary>
-        /// Answers the program's lines until it sends "0" or goes away, and pushes a signal and a
-        /// status line about once a second meanwhile.
+        /// Answers the program's lines until it sends "0" or goes away, and pushes a signal, a
+        /// status and a level line about once a second meanwhile. A line it cannot read is skipped.
         /// </summary>
         private void Serve(TcpClient client)
         {
@@ -152,16 +154,23 @@ namespace DeviceStandIn
             var reader = new StreamReader(stream, Encoding.ASCII);
             var writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true };
 
-            using (new Timer(_ => { Send(writer, SignalLine()); Send(writer, StatusLine()); }, null, 1000, 1000))
+            using (new Timer(_ => { Send(writer, SignalLine()); Send(writer, StatusLine()); Send(writer, "8 3" + mLevelWord); }, null, 1000, 1000))
             {
                 try
                 {
                     string line;
                     while ((line = reader.ReadLine()) != null && line != "0")
                     {
-                        if (line.Length > 0)
+                        try
                         {
-                            Handle(line, writer);
+                            if (line.Length > 0)
+                            {
+                                Handle(line, writer);
+                            }
+                        }
+                        catch (Exception e) when (!(e is IOException))
+                        {
+                            Console.WriteLine("Skipped a line it cannot read: {0} ({1})", line, e.Message);
                         }
                     }
                 }
@@ -209,7 +218,8 @@ namespace DeviceStandIn
                     else
                     {
                         var split = text.LastIndexOf(' ');
-                        mVariables[text.Substring(0, split)] = text.Substring(split + 1);
+                        var name = text.Substring(0, split);
+                        mVariables[name] = DeviceForm(name, text.Substring(split + 1));
                     }
 
                     break;
@@ -237,7 +247,9 @@ namespace DeviceStandIn
 
         /// <summary>
         /// Column 0 "1", 1-24 the name, 25 the argument count, 26-35 and 36-45 the arguments, 46-48
-        /// the line's length, 49 a space, then the data. A meter read gets a fresh reading.
+        /// the line's length, 49 a space, then the data. A meter read gets a fresh reading, a
+        /// compressor's region is where a fresh reading of its channel falls, and a receiver is
+        /// active while its bundle is not 0.
         /// </summary>
         private string HmiReply(string key)
         {
@@ -245,8 +257,15 @@ namespace DeviceStandIn
             string data;
             if (parts[0] == "controlROValue")
             {
-                // Q19 gain: 10000 to 70000 is about -34 dB to -17 dB.
-                data = Random.Shared.Next(10000, 70000).ToString();
+                // Q19 gain: 10000 to 70000 is about -34 dB to -17 dB. The stand-in's knee is the
+                // middle third of that range: a region is 0 below it, 1 in it and 2 above it.
+                var meter = Random.Shared.Next(10000, 70000);
+                var offset = int.Parse(parts[1]);
+                data = (offset >= FirstRegion && offset < FirstRegion + Compressors ? (meter - 10000) / 20000 : meter).ToString();
+            }
+            else if (parts[0] == "rxStatus")
+            {
+                data = mVariables["rxBundle " + parts[1]] != "0" ? "1" : "0";
             }
             else if (!mVariables.TryGetValue(key, out data))
             {
@@ -439,6 +458,26 @@ namespace DeviceStandIn
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// The program writes an IP address as its four octets in one Int64 and a MAC as its bytes
+        /// swapped in pairs and twelve zeros; the device keeps them as a dotted address and a
+        /// colon-separated MAC, the form it answers in. Other values are kept as written.
+        /// </summary>
+        private static string DeviceForm(string name, string value)
+        {
+            switch (name)
+            {
+                case "ipMonStaticIP":
+                case "ipMonCurrentIP":
+                    return string.Join(".", BitConverter.GetBytes(long.Parse(value)).Take(4));
+                case "serialTxMAC":
+                case "serialRxMAC":
+                    return string.Join(":", Enumerable.Range(0, 6).Select(i => value.Substring(2 * (i ^ 1), 2).ToUpperInvariant()));
+            }
+
+            return value;
+        }
 
         private void AddVariable(List<string> keys, string key, string value)
         {

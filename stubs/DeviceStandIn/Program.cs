@@ -168,7 +168,7 @@ namespace DeviceStandIn
                                 Handle(line, writer);
                             }
                         }
-                        catch (Exception e) when (!(e is IOException))
+                        catch (Exception e)
                         {
                             Console.WriteLine("Skipped a line it cannot read: {0} ({1})", line, e.Message);
                         }

@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using brareTro.Features.CobraNetPage;
 using Xunit;
 using CobraNetModel = brareTro.Features.CobraNetPage.Model;
 
@@ -35,6 +37,21 @@ namespace brareTro.Tests
             Assert.Equal(1, page.Latency.Value);
             Assert.Equal(new[] { 0, 0, 1234, 0, 0, 0, 0, 0 }, page.ReceiverData.Select(r => r.BundleNumber.Value));
             Assert.Equal(new[] { 0, 1, 0, 0 }, page.TransmitterData.Select(t => t.Resolution.Value));
+        }
+
+        [Fact]
+        public void UnicastModeOneSendsTheMaximumAsTheDeviceCountsIt()
+        {
+            var connection = RecordingConnection.Install();
+            var transmitter = new CobraNetModel(4, 8).TransmitterData[0];
+            connection.Sent.Clear();
+            transmitter.UnicastMode.UpdateValue = 1;
+            transmitter.MaxUnicastMode.UpdateValue = 2;
+
+            // A ViewProperty's action needs the WPF dispatcher, so the action is called directly.
+            typeof(TransmitterDataView).GetMethod("SetMaxUnicast", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(transmitter, null);
+
+            Assert.Equal(new[] { "11txMaxUnicast 0 3", "11txUnicastMode 0 3" }, connection.Sent);
         }
 
         [Fact]

@@ -102,9 +102,9 @@ namespace brareTro.Tests
             var module3 = new ModuleStatusDataView(Module.Module3);
 
             // 5 V 0x8F, 15 V 0x8F, Vcc 100 with model 8, temperature 45; faults 9, standby 0;
-            // module 3 has DC1+SC1, Clip2+SC2, HPF2+bridged, Mute1.
+            // module 3 has DC1+SC1+SC2, Clip2, HPF2+bridged, Mute1.
             new DeviceStatusResponse(new ResponseData("8 2F" + Swap("8F8F6408002D") + "90"
-                + Swap("28") + "0000" + Swap("29") + "0000" + Swap("2A") + "5A61" + Swap("2B") + "0000"));
+                + Swap("28") + "0000" + Swap("29") + "0000" + Swap("2A") + "D261" + Swap("2B") + "0000"));
 
             Assert.Equal(new[] { "35", "5", "15", "99" }, new[] { power.Temp.Value, power.V5.Value, power.V15.Value, power.Vcc.Value });
             Assert.Equal(new[] { TriStateEnum.Red, TriStateEnum.Off, TriStateEnum.Off, TriStateEnum.Red, TriStateEnum.Red },
@@ -181,11 +181,12 @@ namespace brareTro.Tests
         public void DecodingGivesBackWhatCommandDataBuilderEncoded()
         {
             var element = new DspElement();
-            var values = new ResponseData(element.CommandDataBuilder("10controlROValue 640", new[] { 1, 70000, 4 }));
+            // 119 is a byte that encodes above 127.
+            var values = new ResponseData(element.CommandDataBuilder("10controlROValue 640", new[] { 1, 70000, 4, 119 }));
             var text = new ResponseData(element.CommandDataBuilder("sig", new[] { "AmpL", "ink\0" }
                 .Select(s => BitConverter.ToInt32(Encoding.ASCII.GetBytes(s), 0)).ToArray()));
 
-            Assert.Equal(new[] { 1, 70000, 4 }, element.ReadResponseValues(values));
+            Assert.Equal(new[] { 1, 70000, 4, 119 }, element.ReadResponseValues(values));
             Assert.Equal(1, element.ReadActualValue(values));
             Assert.Equal("AmpLink", element.ReadSignatureValue(text));
         }

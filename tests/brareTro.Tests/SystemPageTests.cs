@@ -35,7 +35,7 @@ namespace brareTro.Tests
         }
 
         [Fact]
-        public void AddressUpdateInvalidEthernetAddressAndStandbySendTheirCommands()
+        public void AddressUpdateInvalidAddressesAndStandbySendTheirCommands()
         {
             var connection = RecordingConnection.Install();
             var page = new SystemModel();
@@ -49,8 +49,10 @@ namespace brareTro.Tests
             page.SetStandbyMode();
             page.StandByMode.UpdateValue = false;
             page.SetStandbyMode();
+            page.Rs485Data.MacAddress.UpdateValue = "AA:BB:CC";
+            page.Rs485Data.UpdateMacAddress();
 
-            Assert.Equal(new[] { "11rs485Address 96", "10rs485Address", "90000", "90001", "8151000", "8151001" }, connection.Sent);
+            Assert.Equal(new[] { "11rs485Address 96", "10rs485Address", "90000", "90001", "8151000", "8151001", "10serialTxMAC" }, connection.Sent);
         }
     }
 }

@@ -56,14 +56,15 @@ namespace brareTro.Device
 
         public bool IsConnected
         {
-            // Throws if no connect has happened yet, because mFs is still null.
-            get { return mFs.Connected; }
+            // False until the first connect has made a socket.
+            get { return mFs != null && mFs.Connected; }
         }
 
         public void DisconnectFromDevice()
         {
             // The disconnect command is sent before the socket closes so the device receives it.
             SendCommand(new DisconnectCommand());
+            if (mFs == null) { return; }
             mFs.Disconnect();
             UnWireEvents();
         }

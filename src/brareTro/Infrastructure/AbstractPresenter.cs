@@ -75,8 +75,15 @@ namespace brareTro.Infrastructure
             }
         }
 
+        bool mDisposed;
+
+        /// <summary>
+        /// Runs once: the Close below fires Closed, whose handler calls Dispose again.
+        /// </summary>
         public virtual void Dispose()
         {
+            if (mDisposed) { return; }
+            mDisposed = true;
             View.Close();
             // Handlers run after the view has been asked to close.
             mDisposedAction();

@@ -13,22 +13,28 @@ namespace brareTro.Infrastructure
 	{
 		private static readonly IDictionary<Type, List<Action<object>>> Subscribers = new ConcurrentDictionary<Type, List<Action<object>>>();
 
+		/// <summary>
+		/// The presenter that registered each wrapper, since a wrapper's own Target is its closure.
+		/// </summary>
+		private static readonly ConcurrentDictionary<Action<object>, object> Owners = new ConcurrentDictionary<Action<object>, object>();
+
 		public static void Publish<T>(T eventToPublish, IPresenter publishedBy)
 		{
 			List<Action<object>> list;
-			// The list is read outside the lock during publishing, so it can change while being
-			// iterated.
+			// A copy taken under the lock is iterated, so handlers may register or unregister
+			// meanwhile.
 			lock (Subscribers)
 			{
 				if (!Subscribers.TryGetValue(typeof(T), out list))
 					return;
+				list = new List<Action<object>>(list);
 			}
 
 			foreach (var item in list)
 			{
 				// Handlers owned by the publisher are skipped so it does not receive its own
 				// event.
-				if(item.Target == publishedBy)
+				if(Owners.GetValueOrDefault(item) == publishedBy)
 					continue;
 
 				item(eventToPublish);
@@ -60,6 +66,7 @@ namespace brareTro.Infrastructure
 					}
 				};
 				((IPresenter)action.Target).Disposed += () => Unregister<T>(item);
+				Owners[item] = action.Target;
 				list.Add(item);
 			}
 		}
@@ -73,6 +80,7 @@ namespace brareTro.Infrastructure
 					return;
 
 				list.Remove(action);
+				Owners.TryRemove(action, out _);
 			}
 		}
 	}

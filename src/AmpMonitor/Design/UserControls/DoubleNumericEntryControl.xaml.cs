@@ -12,7 +12,7 @@ namespace AmpMonitor.Design.UserControls
     public partial class DoubleNumericEntryControl : UserControl
     {
         /// <summary>
-        /// KeyboardDelay is 0 to 3 in steps of 250 ms, hence the multiplication below.
+        /// KeyboardDelay is 0 to 3, for 250 to 1000 ms, hence the (setting + 1) * 250 below.
         /// </summary>
         private static readonly int mDelayRate = SystemParameters.KeyboardDelay;
         /// <summary>
@@ -120,8 +120,8 @@ namespace AmpMonitor.Design.UserControls
         private void buttonIncrement_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             this.buttonIncrement.CaptureMouse();
-            // First repeat waits the system keyboard delay, e.g. setting 1 gives 250 ms.
-            mTimer.Interval = TimeSpan.FromMilliseconds(mDelayRate * 250);
+            // First repeat waits the system keyboard delay, e.g. setting 1 gives 500 ms.
+            mTimer.Interval = TimeSpan.FromMilliseconds((mDelayRate + 1) * 250);
             this.mTimer.Start();
             this.mIsIncrementing = true;
         }
@@ -139,7 +139,7 @@ namespace AmpMonitor.Design.UserControls
         private void buttonDecrement_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             this.buttonDecrement.CaptureMouse();
-            mTimer.Interval = TimeSpan.FromMilliseconds(mDelayRate * 250);
+            mTimer.Interval = TimeSpan.FromMilliseconds((mDelayRate + 1) * 250);
             this.mTimer.Start();
             this.mIsIncrementing = false;
         }
@@ -195,6 +195,9 @@ namespace AmpMonitor.Design.UserControls
             }
 
             this.input.Text = newValue.ToString();
+            // Leaving the field publishes the value as Enter or a key would.
+            this.Value = newValue;
+            SetUpdateValue();
         }
 
         private void input_PreviewTextInput(object sender, TextCompositionEventArgs e)

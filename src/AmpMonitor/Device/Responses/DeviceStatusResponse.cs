@@ -187,7 +187,7 @@ namespace AmpMonitor.Device.Responses
                              Clip1 = status2 & 0x01,
                              Clip2 = status2 & 0x02,
                              SC1 = status1 & 0x04,
-                             SC2 = status2 & 0x08,
+                             SC2 = status1 & 0x08,
                              Mute1 = status4 & 0x01,
                              Mute2 = status4 & 0x02,
                              HPF1 = status3 & 0x01,

@@ -50,7 +50,7 @@ namespace brareTro.Device.DspElements
                     index++;
                 }
 
-                tempBuffer.Append(System.Text.Encoding.Default.GetString(byteBuffer));
+                tempBuffer.Append(Encoding.GetEncoding(1252).GetString(byteBuffer));
             }
 
             var crc = BuildCrcCheckValue(tempBuffer.ToString());

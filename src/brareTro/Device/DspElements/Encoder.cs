@@ -26,8 +26,9 @@ namespace brareTro.Device.DspElements
         }
 
         /// <summary>
-        /// A character from 73 up was a byte from 64 up plus 9; below that, a byte plus 0x30.
-        /// Null gives no bytes.
+        /// A character from 73 up was a byte from 64 up plus 9; below that, a byte plus 0x30. The
+        /// characters are read as the Windows-1252 bytes CommandDataBuilder wrote. Null gives no
+        /// bytes.
         /// </summary>
         public static byte[] DecodeBytes(string argumentData)
         {
@@ -36,10 +37,11 @@ namespace brareTro.Device.DspElements
                 return new byte[0];
             }
 
+            var characters = Encoding.GetEncoding(1252).GetBytes(argumentData);
             var bytes = new byte[argumentData.Length / 8 * 4];
             for (var i = 0; i < bytes.Length; i++)
             {
-                var c = argumentData[(i / 4) * 8 + (i % 4)];
+                var c = characters[(i / 4) * 8 + (i % 4)];
                 bytes[i] = (byte)(73 <= c ? c - 9 : c - 0x30);
             }
 

@@ -102,7 +102,7 @@ namespace brareTro.Device.DspElements
         }
 
 		private void CrunchAll() {
-            // mNoSend is never set to true here, so dumping also pushes both sends to the device.
+            // mNoSend (false) is the send flag, so dumping only recomputes the sends.
             Update(MixerParameter.Input1, mNoSend);
             Update(MixerParameter.Input2, mNoSend);
             Update(MixerParameter.Mix, mNoSend);

@@ -133,8 +133,8 @@ namespace brareTro.Device.DspElements {
             var duplicatedFilters = new[] {highPass, lowPass};
 
             // Coefficients are recomputed first so the dump matches the current gain, frequency,
-            // bandwidth and bypass. mNoSend is false, so this step also sends every coefficient to
-            // the device.
+            // bandwidth and bypass. mNoSend (false) is the send flag, so nothing is sent, as in
+            // the other elements' dumps.
             CrunchAll();
 
             for (var i = 0; i < NUM_HPFS + NUM_LPFS; i++) {
@@ -449,8 +449,8 @@ namespace brareTro.Device.DspElements {
                 this.eByp[i] = false;
             }
 
-            // This runs inside the constructor, and mNoSend is false, so building an instance
-            // already sends its defaults to the device.
+            // This runs inside the constructor; mNoSend (false) is the send flag, so the defaults
+            // are only computed, not sent.
             CrunchAll();
         }
     }

@@ -368,8 +368,8 @@ namespace brareTro.Features.CobraNetPage
 
         private void SetUnicastMode()
         {
-            // Unicast mode 0 sends 8388607, mode 1 sends the current MaxUnicastMode view value,
-            // and any other mode sends 0.
+            // Unicast mode 0 sends 8388607, mode 1 sends the maximum as the device counts it (the
+            // 0-based view value plus 1, as SetMaxUnicast sends), and any other mode sends 0.
             int unicast = 0;
             if (UnicastMode.Value == 0)
             {
@@ -377,7 +377,7 @@ namespace brareTro.Features.CobraNetPage
             }
             if (UnicastMode.Value == 1)
             {
-                unicast = MaxUnicastMode.Value  ; 
+                unicast = MaxUnicastMode.Value + 1;
             }
 
             string command = TxCommands.TRANSMIT_UNICAST_MODE;

@@ -55,6 +55,7 @@ namespace brareTro.Features.Main {
 
       DeviceMessageBus.AsObservable<AttenuationMessage>().Do(i => Handle(i)).Subscribe();
       DeviceMessageBus.AsObservable<ModuleSignalMessage>().Do(i => Handle(i)).Subscribe();
+      DeviceMessageBus.AsObservable<ConnectionMessage>().Do(i => Handle(i)).Subscribe();
 
     }
 

@@ -139,6 +139,7 @@ namespace brareTro.Features.Main
             // polling starts.
             mWait.WaitOne(100);            
             CommandBus.Execute(new SysDescCommand());
+            DeviceMessageBus.Send(new ConnectionMessage{ ConnectionEvent = ConnectionEventType.Connected, EventMessage = "Connected to the device."});
             mPoller.SetStateToExecute();
             return true;
 

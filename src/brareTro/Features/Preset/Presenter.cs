@@ -232,11 +232,10 @@ namespace brareTro.Features.Preset
 
 		private void ProcessPresetData(string preset)
 		{
-			var aWaitHandle = new AutoResetEvent(false);
+			using var aWaitHandle = new AutoResetEvent(false);
 
-			// This requires at least 18 characters, otherwise Substring throws. Data without
-			// "preset" at index 12 is ignored.
-			if (preset.Substring(12, 6) == "preset")
+			// Data shorter than 18 characters, or without "preset" at index 12, is ignored.
+			if (preset.Length >= 18 && preset.Substring(12, 6) == "preset")
 			{
 				int nMax = preset.Length;
 
@@ -275,9 +274,8 @@ namespace brareTro.Features.Preset
 					int start = i * PresetPageSizeBytes * 5;
 					int length = PresetPageSizeBytes * limit;
 
-					// If a short final page is left, the requested length can exceed what remains,
-					// and Substring throws.
-					string payload = preset.Substring(start, length);
+					// A short final page sends only what remains of the trimmed data.
+					string payload = preset.Substring(start, Math.Min(length, nMax - start));
 
 					msg.Append(payload);
 

@@ -150,9 +150,16 @@ namespace brareTro.Features.SystemPage
 
         public void UpdateMacAddress()
         {
-            // Needs six colon-separated parts; fewer throw IndexOutOfRange. Bytes are swapped in
-            // pairs, so AA:BB:CC:DD:EE:FF becomes BBAADDCCFFEE, followed by twelve '0' characters.
+            // Needs six colon-separated parts; with fewer, nothing is sent and the device's MAC is
+            // read back in its place. Bytes are swapped in pairs, so AA:BB:CC:DD:EE:FF becomes
+            // BBAADDCCFFEE, followed by twelve '0' characters.
             var newArray = MacAddress.Value.Split(':');
+            if (newArray.Length < 6)
+            {
+                CommandBus.Execute(new SerialTxMacCommand());
+                return;
+            }
+
             var tempMac = string.Format(
                 "{0}{1}{2}{3}{4}{5}{6}",
                 newArray[1], 

@@ -11,11 +11,11 @@ namespace brareTro.Device
     /// </summary>
     public class BandPassSettings
     {
-        private static string pScale_factory = "1";
+        private static string pScale_factor = "1";
         /// <summary>
         /// Scales both the block size and the sample rate.
         /// </summary>
-        public static float scale_factor = float.Parse(pScale_factory);
+        public static float scale_factor = float.Parse(pScale_factor);
 
         private static string pSample_rate = "48000";
         private static string pBlock_size = "16";

@@ -17,9 +17,9 @@ namespace brareTro.Device
     /// </summary>
     public class ConnectionManager : IConnectionManager
     {
-        private CClientSocket mFs;
+        private CClientSocket mClientSocket;
 
-        private ConcurrentQueue<byte> mDataStack = new ConcurrentQueue<byte>();
+        private ConcurrentQueue<byte> mDataQueue = new ConcurrentQueue<byte>();
 
         private readonly object mSocketLock = new object();
 
@@ -40,32 +40,32 @@ namespace brareTro.Device
         /// </summary>
         public void ConnectToDevice(string host, int port)
         {
-            mDataStack = new ConcurrentQueue<byte>();
+            mDataQueue = new ConcurrentQueue<byte>();
 
-            if (mFs != null)
+            if (mClientSocket != null)
             {
                 UnWireEvents();
-                mFs.Disconnect();
-                mFs = null;
+                mClientSocket.Disconnect();
+                mClientSocket = null;
             }
 
-            mFs = new CClientSocket(host, port);
+            mClientSocket = new CClientSocket(host, port);
             WireEvents();
-            mFs.Connect();
+            mClientSocket.Connect();
         }
 
         public bool IsConnected
         {
             // False until the first connect has made a socket.
-            get { return mFs != null && mFs.Connected; }
+            get { return mClientSocket != null && mClientSocket.Connected; }
         }
 
         public void DisconnectFromDevice()
         {
             // The disconnect command is sent before the socket closes so the device receives it.
             SendCommand(new DisconnectCommand());
-            if (mFs == null) { return; }
-            mFs.Disconnect();
+            if (mClientSocket == null) { return; }
+            mClientSocket.Disconnect();
             UnWireEvents();
         }
 
@@ -75,7 +75,7 @@ namespace brareTro.Device
 
             // Retries every 5 ms until sent. It gives up silently once the link drops, and blocks
             // the caller while it waits.
-            while (IsConnected && !mFs.SendBytes(commandToSend.CommandData.ToArray()))
+            while (IsConnected && !mClientSocket.SendBytes(commandToSend.CommandData.ToArray()))
             {
                 Thread.Sleep(5);
             }
@@ -91,20 +91,20 @@ namespace brareTro.Device
 
         private void WireEvents()
         {
-            mFs.OnConnect += OnConnected;
-            mFs.OnDisconnect += OnDisconnected;
-            mFs.OnError += OnError;
-            mFs.OnRead += OnRead;
-            mFs.OnWrite += OnWrite;
+            mClientSocket.OnConnect += OnConnected;
+            mClientSocket.OnDisconnect += OnDisconnected;
+            mClientSocket.OnError += OnError;
+            mClientSocket.OnRead += OnRead;
+            mClientSocket.OnWrite += OnWrite;
         }
 
         private void UnWireEvents()
         {
-            mFs.OnConnect -= OnConnected;
-            mFs.OnDisconnect -= OnDisconnected;
-            mFs.OnError -= OnError;
-            mFs.OnRead -= OnRead;
-            mFs.OnWrite -= OnWrite;
+            mClientSocket.OnConnect -= OnConnected;
+            mClientSocket.OnDisconnect -= OnDisconnected;
+            mClientSocket.OnError -= OnError;
+            mClientSocket.OnRead -= OnRead;
+            mClientSocket.OnWrite -= OnWrite;
         }
 
         private static void OnConnected(Socket soc) { }
@@ -115,7 +115,7 @@ namespace brareTro.Device
 
         private void OnRead(Socket soc)
         {
-            SocketRead(Encoding.UTF8.GetBytes(mFs.ReceivedText));
+            SocketRead(Encoding.UTF8.GetBytes(mClientSocket.ReceivedText));
         }
 
         private static void OnWrite(Socket soc) { }
@@ -133,20 +133,20 @@ namespace brareTro.Device
         {
             foreach (var b in socketData)
             {
-                mDataStack.Enqueue(b);
+                mDataQueue.Enqueue(b);
             }
 
-            var stackToParse = new List<byte>();
-            while (mDataStack.Any(b => b == '\n'))
+            var lineToParse = new List<byte>();
+            while (mDataQueue.Any(b => b == '\n'))
             {
                 byte newByte;
-                if (mDataStack.TryDequeue(out newByte))
+                if (mDataQueue.TryDequeue(out newByte))
                 {
-                    stackToParse.Add(newByte);
+                    lineToParse.Add(newByte);
                     if (newByte == '\n')
                     {
-                        ParseDecodedData(DecodeData(stackToParse.Where(x => x != 0)));
-                        stackToParse.Clear();
+                        ParseDecodedData(DecodeData(lineToParse.Where(x => x != 0)));
+                        lineToParse.Clear();
                     }
                 }
             }
@@ -247,7 +247,7 @@ namespace brareTro.Device
         {
             try
             {
-                while (!mFs.SendBytes(dataToWrite.ToArray()) && (mFs != null && mFs.Connected))
+                while (!mClientSocket.SendBytes(dataToWrite.ToArray()) && (mClientSocket != null && mClientSocket.Connected))
                 {
                     Thread.Sleep(5);
                 }

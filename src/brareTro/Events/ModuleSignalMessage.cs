@@ -161,11 +161,11 @@ namespace brareTro.Events
 		/// <summary>
 		/// Integer division by 41 drops any fraction, so the result is always a whole number.
 		/// </summary>
-		private double CalculateOutput(int rawValue, byte offset, int shift)
+		private double CalculateOutput(int rawValue, byte mask, int shift)
 		{
 			// For example, with HighBits 0x02 and OC1, the masked bit shifts to 0x200 and is ORed
 			// onto the raw reading.
-			var highBit = HighBits & offset;
+			var highBit = HighBits & mask;
 			highBit <<= shift;
 			rawValue |= highBit;
 			rawValue /= OUT_VOLT_CUR_DIVISOR;

@@ -115,7 +115,7 @@ namespace brareTro.Infrastructure
                 {
                 }
 
-                // Nothing signals the event in the shown code, so this wait acts as a plain sleep
+                // Nothing signals the event, so this wait acts as a plain sleep
                 // of the poll time, e.g. 250 ms by default.
                 mPollWait.WaitOne(mPollReadTime);
             }

@@ -20,14 +20,14 @@ namespace AmpMonitor.Design.UserControls
         /// Last accepted text of the octet being edited; TextChanged restores it when new input is
         /// rejected.
         /// </summary>
-        private string _tmp;
+        private string _lastAcceptedText;
 
-        private IPv4AddressChangedEventHandler dh;
+        private IPv4AddressChangedEventHandler _addressChanged;
 
         public IPv4TextBox()
         {
             this.InitializeComponent();
-            this._tmp = string.Empty;
+            this._lastAcceptedText = string.Empty;
         }
 
         [Browsable(false)]
@@ -61,25 +61,25 @@ namespace AmpMonitor.Design.UserControls
         {
             add
             {
-                var Event = this.dh;
+                var Event = this._addressChanged;
                 IPv4AddressChangedEventHandler current;
                 do
                 {
                     current = Event;
                     var combined = (IPv4AddressChangedEventHandler)Delegate.Combine(current, value);
-                    Event = Interlocked.CompareExchange(ref this.dh, combined, current);
+                    Event = Interlocked.CompareExchange(ref this._addressChanged, combined, current);
                 }
                 while (Event != current);
             }
             remove
             {
-                var Event = this.dh;
+                var Event = this._addressChanged;
                 IPv4AddressChangedEventHandler current;
                 do
                 {
                     current = Event;
                     var reduced = (IPv4AddressChangedEventHandler)Delegate.Remove(current, value);
-                    Event = Interlocked.CompareExchange(ref this.dh, reduced, current);
+                    Event = Interlocked.CompareExchange(ref this._addressChanged, reduced, current);
                 }
                 while (Event != current);
             }
@@ -112,7 +112,7 @@ namespace AmpMonitor.Design.UserControls
         {
             var box = (TextBox)sender;
             // Remembering the text on focus gives TextChanged a value to revert to.
-            this._tmp = box.Text;
+            this._lastAcceptedText = box.Text;
             box.SelectAll();
         }
 
@@ -135,7 +135,7 @@ namespace AmpMonitor.Design.UserControls
             // Clearing the box is allowed while typing; LostFocus fills in the zero later.
             if (string.IsNullOrEmpty(box.Text))
             {
-                this._tmp = box.Text;
+                this._lastAcceptedText = box.Text;
                 return;
             }
 
@@ -151,12 +151,12 @@ namespace AmpMonitor.Design.UserControls
             // restored, e.g. "256" reverts to "25".
             if (!byte.TryParse(box.Text, out octet) || !result)
             {
-                box.Text = this._tmp;
+                box.Text = this._lastAcceptedText;
                 box.CaretIndex = box.Text.Length;
             }
             else
             {
-                this._tmp = box.Text;
+                this._lastAcceptedText = box.Text;
                 // After three digits the caret moves on to the next octet, except from the last
                 // one.
                 if ((box.CaretIndex == 3) && (box.Name != "tB_Octet3"))
@@ -164,10 +164,10 @@ namespace AmpMonitor.Design.UserControls
                     box.MoveFocus(new TraversalRequest(FocusNavigationDirection.Right));
                 }
 
-                if (this.dh != null)
+                if (this._addressChanged != null)
                 {
                     // Handlers receive null event args; they read Address to get the new value.
-                    this.dh(this, null);
+                    this._addressChanged(this, null);
                 }
             }
         }

@@ -40,11 +40,7 @@ namespace AmpMonitor.Design.UserControls
 		public static readonly DependencyProperty Channel2ShortProperty = DependencyProperty.Register("Channel2Short", typeof(TriStateEnum), typeof(ModuleControl), new UIPropertyMetadata(TriStateEnum.Off));
 		public static readonly DependencyProperty Channel2HPFProperty = DependencyProperty.Register("Channel2HPF", typeof(TriStateEnum), typeof(ModuleControl), new UIPropertyMetadata(TriStateEnum.Off));
 		public static readonly DependencyProperty Channel2ClipProperty = DependencyProperty.Register("Channel2Clip", typeof(TriStateEnum), typeof(ModuleControl), new UIPropertyMetadata(TriStateEnum.Off));
-		/// <summary>
-		/// The field is named MutedProperty but is registered as "Channel2Muted", which is the name
-		/// bindings use. The Channel2Muted property reads and writes through this field.
-		/// </summary>
-		public static readonly DependencyProperty MutedProperty = DependencyProperty.Register("Channel2Muted", typeof(TriStateEnum), typeof(ModuleControl), new UIPropertyMetadata(TriStateEnum.Off));
+		public static readonly DependencyProperty Channel2MutedProperty = DependencyProperty.Register("Channel2Muted", typeof(TriStateEnum), typeof(ModuleControl), new UIPropertyMetadata(TriStateEnum.Off));
 
 		public ModuleControl()
 		{
@@ -191,9 +187,8 @@ namespace AmpMonitor.Design.UserControls
 
 		public TriStateEnum Channel2Muted
 		{
-			// This uses MutedProperty, the field registered under the name "Channel2Muted".
-			get { return (TriStateEnum)GetValue(MutedProperty); }
-			set { SetValue(MutedProperty, value); }
+			get { return (TriStateEnum)GetValue(Channel2MutedProperty); }
+			set { SetValue(Channel2MutedProperty, value); }
 		}
 
 		/// <summary>

@@ -94,9 +94,9 @@ namespace AmpMonitor.Device.Responses
             var v15 = ((ConvertFrom(status.Substring(2, 2))) * 0.021) + 12.0;
 
             // determine amp type
-            var temperatureModel = ConvertFrom(status.Substring(6, 2));
+            var ampModel = ConvertFrom(status.Substring(6, 2));
             VccTable vccData = null;
-            switch (temperatureModel)
+            switch (ampModel)
             {
                 case 1:
                     vccData = vccInfoTable[0];

@@ -15,12 +15,12 @@ namespace AmpMonitor.Device.Responses
         /// message text from 50.
         /// </summary>
         private const int ByteSize = 1; // number of bytes for certain array items 
-        private const int MessageSize = 3; // number of bytes used when checking message size
+        private const int LengthSize = 3; // number of bytes used when checking message size
         private const int ArgumentLength = 10; // number of bytes in each argument contained in message 
 
         private const int EchoPosition = 1; // start of command echo in the response message
         private const int EchoLength = 24;// Size of the Echo
-        private const int MessageLength = 46; // Saved in the message, needed to comfirm message size
+        private const int LengthPosition = 46; // Saved in the message, needed to comfirm message size
         private const int NumberOfArgumentsPosition = 25; // number of arguments byte location
         private const int DataPosition = 50; // start of hmi messages
         private const int FirstArgumentPosition = 26; // start of first argument in message
@@ -35,7 +35,7 @@ namespace AmpMonitor.Device.Responses
             CommandEcho = response.RawData.Substring(EchoPosition, EchoLength).TrimEnd(new char[]{});
 
             // Length is as saved in the message.
-            Length = Convert.ToInt32(response.RawData.Substring(MessageLength, MessageSize).TrimEnd(new char[] { }));
+            Length = Convert.ToInt32(response.RawData.Substring(LengthPosition, LengthSize).TrimEnd(new char[] { }));
             // Lengths below DataPosition would give Substring a negative count, and lengths beyond
             // RawData would overrun it. On return nothing is published and Data and the arguments
             // stay null.

@@ -584,18 +584,18 @@ namespace brareTro.Device.DspElements {
 			int x;
 
 			//send preset
-			var presetBytesSent = 16;
+			var charactersPerWord = 16;
 
 			DspPresetDump (presetNumber);
 
 			//Send the amp settings
-			var ampSizeInKB = DumpAmpSettings (ref txbuf2);
+			var ampSize = DumpAmpSettings (ref txbuf2);
 
-			var dspSizeInKB = mDspDumpSize;
+			var dspSize = mDspDumpSize;
 
 			int z, a, b;
 			//dsp
-			for (z = 0; (z < dspSizeInKB); z++) {
+			for (z = 0; (z < dspSize); z++) {
 				// Zero words are sent as 32 (ASCII space), so a stored zero leaves the device as
 				// 32.
 				if (mDspDump [z] == 0) {
@@ -612,7 +612,7 @@ namespace brareTro.Device.DspElements {
 			const int BytesPerTxPacket = 256;
 			// Assumes Ltoa yields eight characters per half, so 16 characters per word; for
 			// example 20 words make 320 characters, rounded up to 512.
-			var numBytes = dspSizeInKB * presetBytesSent;
+			var numBytes = dspSize * charactersPerWord;
 			var dspPages = RoundUp (numBytes, BytesPerTxPacket);
 			if ((numBytes % BytesPerTxPacket) != 0) {
 				for (z = 0; (z < ((dspPages * BytesPerTxPacket) - numBytes)); z++) {
@@ -627,20 +627,20 @@ namespace brareTro.Device.DspElements {
 				}
 			}
 
-			//alram must have 256 bytes align
+			//alarm must have 256 bytes align
 			var alarmBytes = txbuf1.Length;
 			// Unlike the DSP block, an alarm text that is already aligned still gets a full extra
 			// 256 characters of '\b'.
-			var alarmPages = BytesPerTxPacket - (alarmBytes % BytesPerTxPacket);
-			for (z = 0; (z < alarmPages); z++) {
+			var alarmPadding = BytesPerTxPacket - (alarmBytes % BytesPerTxPacket);
+			for (z = 0; (z < alarmPadding); z++) {
 				txbuf1 = txbuf1 + "\b";
 			}
 
-			var alarmSizeInKB = txbuf1.Length;
+			var alarmSize = txbuf1.Length;
 
 			// Each size is given in four places, followed by the tag "preset", and the header is
 			// zero-filled to 256 characters.
-			var dataHeader = Hextoa (dspSizeInKB.ToString (), 4) + Hextoa (alarmSizeInKB.ToString (), 4) + Hextoa (ampSizeInKB.ToString (), 4) + "preset";
+			var dataHeader = Hextoa (dspSize.ToString (), 4) + Hextoa (alarmSize.ToString (), 4) + Hextoa (ampSize.ToString (), 4) + "preset";
 			for (z = dataHeader.Length; (z < BytesPerTxPacket); z++) {
 				dataHeader = dataHeader + "0";
 			}

@@ -96,10 +96,10 @@ namespace brareTro.Device.DspElements
         public int EncodeControls(ref string[] dspControls, int idx)
         {
             var hmidata = "" + mDeviceID + "1";
-            for (var idex = 0; idex < OUTPUTS; idex++)
+            for (var output = 0; output < OUTPUTS; output++)
             {
-                hmidata += "MTX" + Hextoa(idex.ToString(), 2) +
-                           Hextoa(output_select[idex].val.ToString(), 2) + "\t";
+                hmidata += "MTX" + Hextoa(output.ToString(), 2) +
+                           Hextoa(output_select[output].val.ToString(), 2) + "\t";
             }
 
             dspControls[idx] = hmidata + "\u0008";

@@ -21,7 +21,7 @@ namespace brareTro.Features.CobraNetPage
         /// with latency 0 to 2. For example, [1,2] is 1793. UpdateSampleRate and UpdateLatency
         /// invert this table and must stay consistent with it.
         /// </summary>
-        private readonly int[,] GetModeRateControl = new[,] { { 1024, 1280, 1536 }, { 1281, 1537, 1793 } };
+        private readonly int[,] ModeRateControlTable = new[,] { { 1024, 1280, 1536 }, { 1281, 1537, 1793 } };
         private readonly int totalReceivers;
         private readonly int totalTransmitters;
 
@@ -209,7 +209,7 @@ namespace brareTro.Features.CobraNetPage
         /// </summary>
         private void SetModeRateControl()
         {
-            var value = GetModeRateControl[SampleRate.Value, Latency.Value];
+            var value = ModeRateControlTable[SampleRate.Value, Latency.Value];
             SetModeRate(value);
             // Assumes exactly four transmitters. Fewer throws ArgumentOutOfRangeException.
             foreach (var i in Enumerable.Range(0, 4))

@@ -137,8 +137,8 @@ namespace brareTro.Features.CobraNetPage
         /// </summary>
         private void SetActiveState(string value)
         {
-            var threshold = Convert.ToInt32(value);
-            if (threshold > 0)
+            var count = Convert.ToInt32(value);
+            if (count > 0)
                 Active.UpdateValue = TriStateEnum.Green;
             else
                 Active.UpdateValue = TriStateEnum.Off;

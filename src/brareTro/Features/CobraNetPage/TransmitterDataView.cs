@@ -21,7 +21,7 @@ namespace brareTro.Features.CobraNetPage
         /// index, latency index]. Each index runs 0..2 for resolution and latency and 0..1 for
         /// sample rate, so any other value throws IndexOutOfRangeException in SetSubFormat.
         /// </summary>
-        private readonly int[,,] GetTxSubFormat = new int[,,]
+        private readonly int[,,] TxSubFormatTable = new int[,,]
                                                       {
                                                           {
                                                               {266240, 270336, 278528},
@@ -272,7 +272,7 @@ namespace brareTro.Features.CobraNetPage
         }
 
         /// <summary>
-        /// Maps a sub-format word back to its row in GetTxSubFormat. Unknown words fall back to
+        /// Maps a sub-format word back to its row in TxSubFormatTable. Unknown words fall back to
         /// resolution 0 rather than raising an error.
         /// </summary>
         private void UpdateSubFormat(int value)
@@ -338,7 +338,7 @@ namespace brareTro.Features.CobraNetPage
         public void SetSubFormat(int sampleRateIndex, int latencyIndex)
         {
             // Bits Per Sample determination
-            var subFormat = GetTxSubFormat[Resolution.Value, sampleRateIndex, latencyIndex];
+            var subFormat = TxSubFormatTable[Resolution.Value, sampleRateIndex, latencyIndex];
 
             string command = TxCommands.TRANSMIT_SUBFORMAT;
             // Must send to 0-7 channel subchannels

@@ -17,7 +17,7 @@ namespace brareTro.Features.Main
     {
         #region Fields
 
-        private readonly AutoResetEvent debouceWait = new AutoResetEvent(false);
+        private readonly AutoResetEvent mDebounceWait = new AutoResetEvent(false);
         private int mDebounceWaitTime = 500;
         
         #endregion //Fields
@@ -128,9 +128,9 @@ namespace brareTro.Features.Main
 
             SetWaitTime(out mDebounceWaitTime, muteState);
 
-            // debouceWait is never signalled in the code shown, so the callback fires on timeout
+            // mDebounceWait is never signalled, so the callback fires on timeout
             // after mDebounceWaitTime ms and runs once, on a thread pool thread.
-            ThreadPool.RegisterWaitForSingleObject(debouceWait, WaitOver, null, mDebounceWaitTime, true);
+            ThreadPool.RegisterWaitForSingleObject(mDebounceWait, WaitOver, null, mDebounceWaitTime, true);
         }
 
         /// <summary>

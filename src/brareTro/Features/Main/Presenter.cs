@@ -168,14 +168,14 @@ namespace brareTro.Features.Main
             return ValidateIpAddress(split);
         }
 
-        private static bool ValidateOctect(string octect)
+        private static bool ValidateOctet(string octet)
         {
             const short Min = 0;
             const short Max = 255;
 
             short value;
             // Only 0 to 255 passes; "256" and "-1" are rejected.
-            if (short.TryParse(octect, out value) && (value >= Min && value <= Max))
+            if (short.TryParse(octet, out value) && (value >= Min && value <= Max))
             {
                 return true;
             }
@@ -190,7 +190,7 @@ namespace brareTro.Features.Main
                 return false;
             }            
 
-            if (ValidateOctect(ipaddress[0]) && ValidateOctect(ipaddress[1]) && ValidateOctect(ipaddress[2]) && ValidateOctect(ipaddress[3]))
+            if (ValidateOctet(ipaddress[0]) && ValidateOctet(ipaddress[1]) && ValidateOctet(ipaddress[2]) && ValidateOctet(ipaddress[3]))
             {
                 return true;
             }

@@ -190,9 +190,9 @@ namespace brareTro.Features.MatrixRouter
             var parts = tagValue.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length != 2) { return; }
 
-            var row = parts[0].ToInt();
-            var col = parts[1].ToInt();
-            Model.SetOutput(row, col);
+            var output = parts[0].ToInt();
+            var input = parts[1].ToInt();
+            Model.SetOutput(output, input);
         }
 
         private static RadioButton CreateButton(int output)

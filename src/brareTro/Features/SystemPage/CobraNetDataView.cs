@@ -121,14 +121,14 @@ namespace brareTro.Features.SystemPage
                 return;
             }
 
-            // Convert.ToByte throws on text it cannot parse; ValidateOctect has already checked
+            // Convert.ToByte throws on text it cannot parse; ValidateOctet has already checked
             // each part.
-            var IpOctets = new byte[]
+            var ipOctets = new byte[]
                                {
                                    Convert.ToByte(split[0]), Convert.ToByte(split[1]), Convert.ToByte(split[2]),
                                    Convert.ToByte(split[3]), 0x00, 0x00, 0x00, 0x00
                                };
-            var i64 = BitConverter.ToInt64(IpOctets, 0);
+            var i64 = BitConverter.ToInt64(ipOctets, 0);
 
             // The static address is set first, then the current address.
             var cmdBase = String.Format("{0} {1}", "ipMonStaticIP", i64);
@@ -141,13 +141,13 @@ namespace brareTro.Features.SystemPage
         /// <summary>
         /// Same rules as the check in the main Presenter: four parts, each 0 to 255.
         /// </summary>
-        private static bool ValidateOctect(string octect)
+        private static bool ValidateOctet(string octet)
         {
             const short Min = 0;
             const short Max = 255;
 
             short value;
-            if (short.TryParse(octect, out value) && (value >= Min && value <= Max))
+            if (short.TryParse(octet, out value) && (value >= Min && value <= Max))
             {
                 return true;
             }
@@ -162,7 +162,7 @@ namespace brareTro.Features.SystemPage
                 return false;
             }
 
-            if (ValidateOctect(ipaddress[0]) && ValidateOctect(ipaddress[1]) && ValidateOctect(ipaddress[2]) && ValidateOctect(ipaddress[3]))
+            if (ValidateOctet(ipaddress[0]) && ValidateOctet(ipaddress[1]) && ValidateOctet(ipaddress[2]) && ValidateOctet(ipaddress[3]))
             {
                 return true;
             }

@@ -71,22 +71,22 @@ namespace brareTro.Features.SystemPage
             CommandBus.Execute(new AuxCommand(EthernetSetCommand.SetLocalIp, ethernetString));
         }
 
-        private static bool ValidateOctect(string octect)
+        private static bool ValidateOctet(string octet)
         {
             short val;
 
             // short.TryParse accepts a leading sign, so "+5" passes; the range check limits values
             // to 0 to 255.
-            return short.TryParse(octect, out val) && val >= 0 && val <= 255;
+            return short.TryParse(octet, out val) && val >= 0 && val <= 255;
         }
 
         private static bool ValidateIpAddress(string[] ipaddress)
         {
             return ipaddress.Length == 4 && 
-                   ValidateOctect(ipaddress[0]) &&
-                   ValidateOctect(ipaddress[1]) &&
-                   ValidateOctect(ipaddress[2]) &&
-                   ValidateOctect(ipaddress[3]);
+                   ValidateOctet(ipaddress[0]) &&
+                   ValidateOctet(ipaddress[1]) &&
+                   ValidateOctet(ipaddress[2]) &&
+                   ValidateOctet(ipaddress[3]);
         }
 
         #endregion

@@ -154,8 +154,7 @@ namespace brareTro.Device
 
         private static string DecodeData(IEnumerable<byte> dataToDecode)
         {
-            var decoded = Encoding.UTF8.GetString(dataToDecode.ToArray(), 0, dataToDecode.Count());
-            return decoded;
+            return Encoding.UTF8.GetString(dataToDecode.ToArray(), 0, dataToDecode.Count());
         }
 
         /// <summary>

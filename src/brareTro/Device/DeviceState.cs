@@ -87,7 +87,7 @@ namespace brareTro.Device
 
             buffer[0]           = 0x00;
             buffer[1]           = 0x0F;
-            buffer[2]           = (byte)BoolToStateByte(GlobalStandBy, 0, 1);
+            buffer[2]           = BoolToStateByte(GlobalStandBy, 0, 1);
 
             for (var i = 0; i < 4; i++)
             {

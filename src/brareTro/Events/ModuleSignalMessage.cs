@@ -62,9 +62,7 @@ namespace brareTro.Events
 
 		private DataPosition CreatePosition(int position, int length, int offset)
 		{
-			var newPosition = position + offset;
-			var packet = new DataPosition(newPosition, length);
-			return packet;
+			return new DataPosition(position + offset, length);
 		}
 
 		/// <summary>

@@ -47,15 +47,13 @@ namespace brareTro.Infrastructure
 
         internal int GetInteger(string data, DataPosition position)
         {
-            var result = ConvertFrom(data.Substring(position.StartIndex, position.Length));
-            return result;
+            return ConvertFrom(data.Substring(position.StartIndex, position.Length));
         }
 
         internal int ConvertFrom(string hexString)
         {
             // Throws FormatException on non-hex text.
-            var result = int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            return result;
+            return int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
         }
 
         internal byte BoolToStateByte(bool state, byte trueByte, byte falseByte)

@@ -91,10 +91,9 @@ namespace AmpMonitor.Design.UserControls
             // marshalled through the dispatcher and block until done.
             if (this.Dispatcher.Thread == Thread.CurrentThread)
             {
-                var strArray = new string[4];
                 // The dotted form of an IPv4 address always yields four parts; an IPv6 address
                 // would not split this way.
-                strArray = value.ToString().Split(new[] { '.' }, 4);
+                var strArray = value.ToString().Split(new[] { '.' }, 4);
                 this.tB_Octet0.Text = strArray[0];
                 this.tB_Octet1.Text = strArray[1];
                 this.tB_Octet2.Text = strArray[2];

@@ -12,8 +12,7 @@ namespace brareTro.Design.DynamicUI
         /// </summary>
         public static string ConvertToString(this float value)
         {
-            var result = String.Format("{0:0.0}", value);
-            return result;
+            return String.Format("{0:0.0}", value);
         }
     }
 }

@@ -75,8 +75,7 @@ namespace brareTro.Device.DspElements
                 calcByte.RemoveAt(0);
             }
 
-            var tempMsg = crc.ToString(CultureInfo.InvariantCulture);
-            return "$" + tempMsg;
+            return "$" + crc.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -111,8 +110,7 @@ namespace brareTro.Device.DspElements
         /// </summary>
         public int ReadActualValue(ResponseData inputData)
         {
-            int[] values = GetDecodedValues(inputData);
-            return values.FirstOrDefault();
+            return GetDecodedValues(inputData).FirstOrDefault();
         }
 
         public string ReadSignatureValue(ResponseData inputData)

@@ -208,9 +208,7 @@ namespace brareTro.Device.DspElements
         {
             // Same form as a set command but without a value.
             var cmdline = string.Format("{0} {1}", GetMode(mode), offset);
-            var command = new SimpleHmiGetCommand(cmdline);
-
-            CommandBus.Execute(command);
+            CommandBus.Execute(new SimpleHmiGetCommand(cmdline));
         }
 
         static string GetMode(string mode)

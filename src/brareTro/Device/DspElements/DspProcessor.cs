@@ -605,8 +605,8 @@ namespace brareTro.Device.DspElements {
 				// Ltoa.
 				b = (int)(mDspDump [z] & 0xFFFFFFFF);
 				a = (int)((mDspDump [z] & unchecked ((long)0xFFFFFFFF00000000)) >> 32);
-				txbuf += (string)(Ltoa (a));
-				txbuf += (string)(Ltoa (b));
+				txbuf += Ltoa (a);
+				txbuf += Ltoa (b);
 			}
 
 			const int BytesPerTxPacket = 256;

@@ -59,8 +59,7 @@ namespace brareTro.Device.DspElements
 		{
 			var crunch = Cruncher.GetInstance();
 
-			var currentValue = crunch.CRUNCHER_SineWaveGenerator(crunch.SINEWAVE_GAIN, Gain);
-			gen.gain.val = currentValue;
+			gen.gain.val = crunch.CRUNCHER_SineWaveGenerator(crunch.SINEWAVE_GAIN, Gain);
 			gen.omega.val= crunch.CRUNCHER_SineWaveGenerator(crunch.SINEWAVE_FREQ, Freq);
 			
 		}

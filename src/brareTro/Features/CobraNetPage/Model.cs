@@ -250,13 +250,13 @@ namespace brareTro.Features.CobraNetPage
         {
             // TxLink is Green when at least one transmitter is active. RxLink follows the same
             // rule for receivers.
-            var isLinked = TransmitterData.Where(f => f.Active.Value == TriStateEnum.Green).ToList().Count > 0;
+            var isLinked = TransmitterData.Any(f => f.Active.Value == TriStateEnum.Green);
             SetLinkState(TxLink, isLinked);
         }
 
         private void UpdateRxLink()
         {
-            var isLinked = ReceiverData.Where(f => f.Active.Value == TriStateEnum.Green).ToList().Count > 0;
+            var isLinked = ReceiverData.Any(f => f.Active.Value == TriStateEnum.Green);
             SetLinkState(RxLink, isLinked);
         }
 

@@ -346,8 +346,7 @@ namespace brareTro.Features.CobraNetPage
             {
                 string txCommandSub = string.Format("{0} {1} {2} {3}", command, Transmitter, subChannel, subFormat);
 
-                var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommandSub);
-                CommandBus.Execute(simpleHmiSetCommand);
+                CommandBus.Execute(new SimpleHmiSetCommand(txCommandSub));
             }
             
             DspProcessor.GetInstance().TxSubFormatValue[Transmitter] = subFormat;
@@ -362,8 +361,7 @@ namespace brareTro.Features.CobraNetPage
             string command = TxCommands.TRANSMIT_SUBCOUNT;
             string txCommand = string.Format("{0} {1} {2}", command, Transmitter, TxSubCount.Value);
 
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
         }
 
         private void SetUnicastMode()
@@ -383,8 +381,7 @@ namespace brareTro.Features.CobraNetPage
             string command = TxCommands.TRANSMIT_UNICAST_MODE;
             string txCommand = string.Format("{0} {1} {2}", command, Transmitter, unicast);
 
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
             DspProcessor.GetInstance().TxUnicastValue[Transmitter] = unicast;
         }
 
@@ -397,8 +394,7 @@ namespace brareTro.Features.CobraNetPage
             string command = TxCommands.TRANSMIT_MAX_UNICAST;
             string txCommand = string.Format("{0} {1} {2}", command, Transmitter, maxUnicast);
 
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
             DspProcessor.GetInstance().TxMaxUnicastValue[Transmitter] = maxUnicast;
 
             // The unicast mode command is sent again because in mode 1 its value depends on the
@@ -414,12 +410,10 @@ namespace brareTro.Features.CobraNetPage
             string txCommandGet = string.Format("{0} {1}", command, Transmitter);
 
             // Set the bundle number: off = 0, anything else = bundle number
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
 
             // Must GET the information to update
-            var simpleHmiGetCommand = new SimpleHmiGetCommand(txCommandGet);
-            CommandBus.Execute(simpleHmiGetCommand);
+            CommandBus.Execute(new SimpleHmiGetCommand(txCommandGet));
         }
 
         private void SetPriority()
@@ -428,11 +422,9 @@ namespace brareTro.Features.CobraNetPage
             string txCommand = string.Format("{0} {1} {2}", command, Transmitter, Priority.Value);
             string txCommandGet = string.Format("{0} {1}", command, Transmitter);
 
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
 
-            var simpleHmiGetCommand = new SimpleHmiGetCommand(txCommandGet);
-            CommandBus.Execute(simpleHmiGetCommand);
+            CommandBus.Execute(new SimpleHmiGetCommand(txCommandGet));
         }
 
         /// <summary>
@@ -445,11 +437,9 @@ namespace brareTro.Features.CobraNetPage
             string txCommand = string.Format("{0} {1} {2} {3}", command, Transmitter, subChannel, value);
             string txCommandGet = string.Format("{0} {1} {2}", command, Transmitter, subChannel);
 
-            var simpleHmiSetCommand = new SimpleHmiSetCommand(txCommand);
-            CommandBus.Execute(simpleHmiSetCommand);
+            CommandBus.Execute(new SimpleHmiSetCommand(txCommand));
 
-            var simpleHmiGetCommand = new SimpleHmiGetCommand(txCommandGet);
-            CommandBus.Execute(simpleHmiGetCommand);
+            CommandBus.Execute(new SimpleHmiGetCommand(txCommandGet));
         }
 
         private void SetSubChannel1()

@@ -79,7 +79,7 @@ namespace brareTro.Features.Main
         private void SetMuteBool(ViewProperty<Boolean> property, Int32 i)
         {
             // Any positive value counts as muted; zero or negative counts as unmuted.
-            property.UpdateValue = (i > 0) ? true : false;
+            property.UpdateValue = i > 0;
         }
 
         #endregion //EventHandlers

@@ -52,7 +52,7 @@ namespace brareTro.Features.Main
         {
             // All four page commands share this check, so they are available only in the Connected
             // state.
-            return new Fact(Model.DeviceConnectionState, () => (ConnectionStateEnum)Model.DeviceConnectionState == ConnectionStateEnum.Connected);
+            return new Fact(Model.DeviceConnectionState, () => Model.DeviceConnectionState.Value == ConnectionStateEnum.Connected);
         }
 
         #region Command Events

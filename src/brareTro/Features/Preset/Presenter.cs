@@ -221,9 +221,7 @@ namespace brareTro.Features.Preset
 			{
 				int start = i * PresetPageSizeBytes;
 
-				var msg = new StringBuilder(presetData.Substring(start, Math.Min(PresetPageSizeBytes, presetData.Length - start)));
-
-				tw.WriteLine(msg.ToString());
+				tw.WriteLine(presetData.Substring(start, Math.Min(PresetPageSizeBytes, presetData.Length - start)));
 			}
 
 			tw.Close();

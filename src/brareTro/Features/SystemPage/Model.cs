@@ -50,7 +50,7 @@ namespace brareTro.Features.SystemPage
         private void Handle(FaultStatusMessage info)
         {
             // StandBy flag 1 gives false. Any other value gives true.
-            StandByMode.UpdateValue = ((info.StandBy == 1)  ? 0 : 1) == 1;
+            StandByMode.UpdateValue = info.StandBy != 1;
         }
 
         public void SetStandbyMode()

@@ -116,8 +116,7 @@ namespace brareTro.Features.SystemPage
         private static int ConvertFrom(string hexString)
         {
             // Throws on a part that is not hex.
-            var val = int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            return val;
+            return int.Parse(hexString, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
         }
 
         public void UpdateBridgeStatus()

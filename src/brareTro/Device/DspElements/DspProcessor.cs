@@ -21,8 +21,8 @@ namespace brareTro.Device.DspElements {
 		private const int NumSubCh = 8;
 		private const int NumTransmitters = 4;
 		/// <summary>
-		/// Page size named for the preset layout; the packing code below uses the literal 256 and
-		/// BytesPerTxPacket instead.
+		/// Page size of the preset layout: the amp settings and every block of the preset string are
+		/// padded to whole pages of it.
 		/// </summary>
 		private const int PresetPageSizeBytes = 256;
 		private const int PresetPartialTxPageSize = 5;
@@ -488,9 +488,9 @@ namespace brareTro.Device.DspElements {
 				pStr += s;
 			}
 			size = pStr.Length;
-			// Pads to the next 256 boundary; when the text is already aligned a whole page of '0'
+			// Pads to the next page boundary; when the text is already aligned a whole page of '0'
 			// is added.
-			l = 256 - (size % 256);
+			l = PresetPageSizeBytes - (size % PresetPageSizeBytes);
 			for (i = 0; i < l; i++) {
 				pStr += "0";
 			}
@@ -534,7 +534,7 @@ namespace brareTro.Device.DspElements {
 			size = str2.Length;
 			// The level, mute and RS485 tail is padded to one 256-character page; a longer tail is
 			// not padded at all.
-			for (i = 0; i < (256 - size); i++) {
+			for (i = 0; i < (PresetPageSizeBytes - size); i++) {
 				str2 = str2 + "0";
 			}
 
@@ -609,7 +609,7 @@ namespace brareTro.Device.DspElements {
 				txbuf += Ltoa (b);
 			}
 
-			const int BytesPerTxPacket = 256;
+			const int BytesPerTxPacket = PresetPageSizeBytes;
 			// Assumes Ltoa yields eight characters per half, so 16 characters per word; for
 			// example 20 words make 320 characters, rounded up to 512.
 			var numBytes = dspSize * charactersPerWord;

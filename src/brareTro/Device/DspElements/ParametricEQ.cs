@@ -399,8 +399,7 @@ namespace brareTro.Device.DspElements {
         /// Crunches all.
         /// </summary>
         private void CrunchAll() {
-            // The loop is bounded by 8, which matches NUM_PEQS.
-            for (var i = 0; i < 8; i++) {
+            for (var i = 0; i < NUM_PEQS; i++) {
                 Update(ParametricParameter.Bandwidth, i, mNoSend);
             }
 

@@ -42,14 +42,14 @@ namespace brareTro.Design.Converters
             if (value != null)
             {
                 var parts = parameter.ToString().Split(":".ToCharArray());
-                var item1 = parts[0];
-                var item2 = parts[1];
+                var kind = parts[0];
+                var channel = parts[1];
 
-                switch (item1)
+                switch (kind)
                 {
                     case "color":
                         var rawColor = ColorAsInt((TriStateEnum) value);
-                        switch (item2)
+                        switch (channel)
                         {
                             case "red":
                                 {

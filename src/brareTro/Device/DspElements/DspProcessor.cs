@@ -419,7 +419,7 @@ namespace brareTro.Device.DspElements {
 		/// </summary>
 		public int DumpAmpSettings (ref string pStr) {
 			int i, j, k, l;
-			string s, str1;
+			string s, muteText;
 			var attArray = new string [] {
 				"0", "1", "2", "3", "2", "3"
 			};
@@ -494,13 +494,13 @@ namespace brareTro.Device.DspElements {
 			for (i = 0; i < l; i++) {
 				pStr += "0";
 			}
-			var str2 = "";
-			string attCnt = "";
+			var tailText = "";
+			string levelText = "";
 
 			//Level
-			UpdateAttenuationLevel (AttnPresetMode, ref attCnt);
-			attCnt = attCnt + '\t';
-			str2 = str2 + attCnt;
+			UpdateAttenuationLevel (AttnPresetMode, ref levelText);
+			levelText = levelText + '\t';
+			tailText = tailText + levelText;
 
 			//muteTypeGain--
 			var mutesCount = 0;
@@ -512,33 +512,32 @@ namespace brareTro.Device.DspElements {
 			mutesCount++; //always add 1 mute for each module for future use
 			// Assumes the level string is at least two characters long, otherwise Substring
 			// throws.
-			str1 = attCnt.Substring (0, 2) + "1";
+			muteText = levelText.Substring (0, 2) + "1";
 			bool[] outputMutes = DeviceState.GetInstance ().OutputMutes;
 			for (i = 0; i < mutesCount; i++) {
 				k = BoolToStateByte (outputMutes [i * 2], 1, 0) | BoolToStateByte (outputMutes [(i * 2) + 1], 2, 0) << 1;
-				str1 = str1 + attArray [k];
+				muteText = muteText + attArray [k];
 			}
-			str1 = str1 + '\t';
-			str2 = str2 + str1;
+			muteText = muteText + '\t';
+			tailText = tailText + muteText;
 
 			//RS485 bridge etc
 			int value = Rs485Bridge;
 			// A bridge value of 1 is sent as 2, and every other value is sent unchanged.
 			value = value == 1 ? value + 1 : value;
-			var strdata0 = value.ToString () + '\t';
-			var strdata00 = Rs485Address + '\t';
-			strdata0 += strdata00;
+			var rs485Text = value.ToString () + '\t';
+			rs485Text += Rs485Address + '\t';
 			value = Rs485Master;
-			strdata0 += value.ToString ();
-			str2 = str2 + strdata0;
-			size = str2.Length;
+			rs485Text += value.ToString ();
+			tailText = tailText + rs485Text;
+			size = tailText.Length;
 			// The level, mute and RS485 tail is padded to one 256-character page; a longer tail is
 			// not padded at all.
 			for (i = 0; i < (PresetPageSizeBytes - size); i++) {
-				str2 = str2 + "0";
+				tailText = tailText + "0";
 			}
 
-			pStr = pStr + str2;
+			pStr = pStr + tailText;
 
 			return (NumSubCh * 20 + 6);
 		}
@@ -577,9 +576,9 @@ namespace brareTro.Device.DspElements {
 		/// with '\b', then the amp records.
 		/// </summary>
 		public string SendDspPreset (int presetNumber, PresetSendType outputType) {
-			var txbuf = string.Empty;
-			var txbuf1 = string.Empty;
-			var txbuf2 = string.Empty;
+			var dspText = string.Empty;
+			var alarmText = string.Empty;
+			var ampText = string.Empty;
 			string txcmd = string.Empty;
 			int x;
 
@@ -589,7 +588,7 @@ namespace brareTro.Device.DspElements {
 			DspPresetDump (presetNumber);
 
 			//Send the amp settings
-			var ampSize = DumpAmpSettings (ref txbuf2);
+			var ampSize = DumpAmpSettings (ref ampText);
 
 			var dspSize = mDspDumpSize;
 
@@ -605,8 +604,8 @@ namespace brareTro.Device.DspElements {
 				// Ltoa.
 				b = (int)(mDspDump [z] & 0xFFFFFFFF);
 				a = (int)((mDspDump [z] & unchecked ((long)0xFFFFFFFF00000000)) >> 32);
-				txbuf += Ltoa (a);
-				txbuf += Ltoa (b);
+				dspText += Ltoa (a);
+				dspText += Ltoa (b);
 			}
 
 			const int BytesPerTxPacket = PresetPageSizeBytes;
@@ -616,27 +615,27 @@ namespace brareTro.Device.DspElements {
 			var dspPages = RoundUp (numBytes, BytesPerTxPacket);
 			if ((numBytes % BytesPerTxPacket) != 0) {
 				for (z = 0; (z < ((dspPages * BytesPerTxPacket) - numBytes)); z++) {
-					txbuf = txbuf + "0";
+					dspText = dspText + "0";
 				}
 			}
 
 			//alarm
 			for (z = 0, x = mDspControls.Length; (z < x); z++) {
 				if (mDspControls [z] != null) {
-					txbuf1 += mDspControls [z];
+					alarmText += mDspControls [z];
 				}
 			}
 
 			//alarm must have 256 bytes align
-			var alarmBytes = txbuf1.Length;
+			var alarmBytes = alarmText.Length;
 			// Unlike the DSP block, an alarm text that is already aligned still gets a full extra
 			// 256 characters of '\b'.
 			var alarmPadding = BytesPerTxPacket - (alarmBytes % BytesPerTxPacket);
 			for (z = 0; (z < alarmPadding); z++) {
-				txbuf1 = txbuf1 + "\b";
+				alarmText = alarmText + "\b";
 			}
 
-			var alarmSize = txbuf1.Length;
+			var alarmSize = alarmText.Length;
 
 			// Each size is given in four places, followed by the tag "preset", and the header is
 			// zero-filled to 256 characters.
@@ -644,9 +643,9 @@ namespace brareTro.Device.DspElements {
 			for (z = dataHeader.Length; (z < BytesPerTxPacket); z++) {
 				dataHeader = dataHeader + "0";
 			}
-			dataHeader = dataHeader + txbuf;
-			dataHeader = dataHeader + txbuf1;
-			dataHeader = dataHeader + txbuf2;
+			dataHeader = dataHeader + dspText;
+			dataHeader = dataHeader + alarmText;
+			dataHeader = dataHeader + ampText;
 
 			txcmd = dataHeader;
 

@@ -130,7 +130,7 @@ namespace brareTro.Device.DspElements {
         public int DumpDSPData(ref long[] dspDump, int loc) {
             // Fills dspDump from loc with 7 words per filter and 3 per band, 2*7 + 8*3 = 38 in
             // all, and returns the next free index. The caller must leave that much room.
-            var duplicatedFilters = new[] {highPass, lowPass};
+            var filters = new[] {highPass, lowPass};
 
             // Coefficients are recomputed first so the dump matches the current gain, frequency,
             // bandwidth and bypass. mNoSend (false) is the send flag, so nothing is sent, as in
@@ -138,26 +138,26 @@ namespace brareTro.Device.DspElements {
             CrunchAll();
 
             for (var i = 0; i < NUM_HPFS + NUM_LPFS; i++) {
-                var address = GetHmiAddress(duplicatedFilters[i].a_1.offset, duplicatedFilters[i].a_1.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].a_1.val);
+                var address = GetHmiAddress(filters[i].a_1.offset, filters[i].a_1.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].a_1.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].a_2.offset, duplicatedFilters[i].a_2.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].a_2.val);
+                address = GetHmiAddress(filters[i].a_2.offset, filters[i].a_2.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].a_2.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].b_1.offset, duplicatedFilters[i].b_1.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].b_1.val);
+                address = GetHmiAddress(filters[i].b_1.offset, filters[i].b_1.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].b_1.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].b_2.offset, duplicatedFilters[i].b_2.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].b_2.val);
+                address = GetHmiAddress(filters[i].b_2.offset, filters[i].b_2.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].b_2.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].c_1.offset, duplicatedFilters[i].c_1.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].c_1.val);
+                address = GetHmiAddress(filters[i].c_1.offset, filters[i].c_1.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].c_1.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].c_2.offset, duplicatedFilters[i].c_2.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].c_2.val);
+                address = GetHmiAddress(filters[i].c_2.offset, filters[i].c_2.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].c_2.val);
 
-                address = GetHmiAddress(duplicatedFilters[i].k.offset, duplicatedFilters[i].k.mode);
-                dspDump[loc++] = ByteSwapCombine(address, duplicatedFilters[i].k.val);
+                address = GetHmiAddress(filters[i].k.offset, filters[i].k.mode);
+                dspDump[loc++] = ByteSwapCombine(address, filters[i].k.val);
             }
 
             for (var i = 0; i < NUM_PEQS; i++) {

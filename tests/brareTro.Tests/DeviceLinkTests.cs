@@ -19,7 +19,7 @@ namespace brareTro.Tests
     public class DeviceLinkTests
     {
         /// <summary>
-        /// An HMI reply as PROTOCOL.md lays it out: name, argument count, arguments, length, data.
+        /// An HMI reply as the device lays it out: name, argument count, arguments, length, data.
         /// </summary>
         internal static void Hmi(string name, string data, params string[] args)
         {
